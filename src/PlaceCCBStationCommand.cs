@@ -6,7 +6,6 @@ using KSJ.SDK.Command;
 using Bentley.DgnPlatformNET;
 using Bentley.MstnPlatformNET;
 using milavan.BIMDesign.Model;
-using milavan.BIMDesign.UI;
 using milavan.BIMDesign.Core.Tools;
 using Bentley.GeometryNET;
 using KSJ.SDK.CivilCorridor;

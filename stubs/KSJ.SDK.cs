@@ -124,11 +124,15 @@ namespace KSJ.SDK.MstnNet
 
     public static class KSJCell
     {
-        private static readonly HashSet<string> attached = new HashSet<string>();
+        private static readonly Dictionary<string, string[]> attached = new Dictionary<string, string[]>();
 
+        /// <summary>Reads the library file once, so that its cells can be placed from it.</summary>
         public static void AttachLibrary(string libraryPath)
         {
-            attached.Add(libraryPath);
+            if (File.Exists(libraryPath))
+            {
+                attached[libraryPath] = File.ReadAllLines(libraryPath);
+            }
         }
 
         /// <summary>
@@ -138,11 +142,12 @@ namespace KSJ.SDK.MstnNet
         /// </summary>
         public static Element CreateCellFromLib(string cellName, DPoint3d origin, DMatrix3d rotation, DPoint3d scale, bool flag, string libraryPath)
         {
-            if (!attached.Contains(libraryPath) || !File.Exists(libraryPath))
+            string[] lines;
+            if (!attached.TryGetValue(libraryPath, out lines))
             {
                 return null;
             }
-            List<Element> parts = File.ReadAllLines(libraryPath)
+            List<Element> parts = lines
                 .Select(l => l.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
                 .Where(f => f.Length > 2 && f[0] == cellName)
                 .Select(f => f[1] == "line" ? KSJApplication.CreateLineElement2(DPoint3d.Parse(f[2]), DPoint3d.Parse(f[3]))

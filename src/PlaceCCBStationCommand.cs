@@ -353,14 +353,15 @@ namespace milavan.BIMDesign.Communication
                         }
                     }
                 }
-                // Stations that were added before an exception stay in the model; the catch only
-                // reports the message.
+                // Stations that were added before an exception stay in the model; the catch reports
+                // the message and ends the progress bar.
                 KSJProgressBar.EndProgressBar();
                 // The view is fitted once after all stations so the new elements are visible.
                 KSJKeyIn.KeyIn("EBDCmd FitAllView");
             }
             catch (Exception ex)
             {
+                KSJProgressBar.EndProgressBar();
                 MessageCenter.Instance.ShowErrorMessage("创建通信基站模型失败", ex.Message, true);
             }
         }

@@ -78,10 +78,3 @@ namespace milavan.BIMDesign.Core
         }
     }
 }
-
-namespace milavan.BIMDesign.Core.Tools
-{
-    public class DateTimeHelper
-    {
-    }
-}

@@ -6,7 +6,6 @@ using KSJ.SDK.Command;
 using Bentley.DgnPlatformNET;
 using Bentley.MstnPlatformNET;
 using milavan.BIMDesign.Model;
-using milavan.BIMDesign.Core.Tools;
 using Bentley.GeometryNET;
 using KSJ.SDK.CivilCorridor;
 using milavan.BIMDesign.Core;
@@ -51,7 +50,6 @@ namespace milavan.BIMDesign.Communication
 
         protected override void ProcessInstallParams(string unparsedParams)
         {
-            string.IsNullOrEmpty(unparsedParams);
         }
 
         protected override void MoveToNextState()
@@ -76,7 +74,6 @@ namespace milavan.BIMDesign.Communication
         {
             try
             {
-                DateTimeHelper dateTimeHelper = new DateTimeHelper();
                 // Without an active rail point, or without a design file that has a code, nothing
                 // is placed and no progress bar is shown.
                 NavRailPointObject navRailPointObject = ProjectManager.Instance.ActiveRailPoint;
@@ -181,7 +178,7 @@ namespace milavan.BIMDesign.Communication
                                                 // the move to x,y, so the cell turns in place;
                                                 // swapping the two calls would swing it around the
                                                 // origin instead.
-                                                MSUtil.Rotate(ele, 2, DPoint3d.Zero, (double)item.rotation / 180 * Math.PI);
+                                                MSUtil.Rotate(ele, 2, DPoint3d.Zero, item.rotation / 180 * Math.PI);
                                                 MSUtil.Move(ele, basePt);
                                                 cellEles.Add(ele);
                                                 // The base cell is tagged with the set code and
@@ -200,7 +197,7 @@ namespace milavan.BIMDesign.Communication
                                             if (ele != null)
                                             {
                                                 DPoint3d basePt = new DPoint3d((double)item.x, (double)item.y);
-                                                MSUtil.Rotate(ele, 2, DPoint3d.Zero, (double)item.rotation / 180 * Math.PI);
+                                                MSUtil.Rotate(ele, 2, DPoint3d.Zero, item.rotation / 180 * Math.PI);
                                                 MSUtil.Move(ele, basePt);
                                                 cellEles.Add(ele);
                                                 new CommunicationPrjItemType(ele) { Code = item.set_code, Name = item.set_no }.Attach();

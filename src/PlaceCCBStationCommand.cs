@@ -110,10 +110,10 @@ namespace milavan.BIMDesign.Communication
                     {
                         //get route curve
 
-                        Bentley.CifNET.GeometryModel.LinearEntity2dInPlan secl = null;
+                        Bentley.CifNET.GeometryModel.LinearEntity2dInPlan routeCurve = null;
 
-                        secl = LinearEntityTools.GetLinearEntityFromName(route.route_name, this.Model) as Bentley.CifNET.GeometryModel.LinearEntity2dInPlan;
-                        if (secl != null)
+                        routeCurve = LinearEntityTools.GetLinearEntityFromName(route.route_name, this.Model) as Bentley.CifNET.GeometryModel.LinearEntity2dInPlan;
+                        if (routeCurve != null)
                         {
                             string modelPath;
                             // With no site area the station has no fenced ground, so only the
@@ -129,10 +129,10 @@ namespace milavan.BIMDesign.Communication
                                 {
                                     //根据位置点设置位置和角度
                                     double offset = placeModel.OffsetDistance;
-                                    double dis = StationEquationTools.GetDistanceFromStationString(secl, placeModel.Station);
+                                    double dis = StationEquationTools.GetDistanceFromStationString(routeCurve, placeModel.Station);
                                     double Chtangle = 0;
-                                    double angle = AlignmentUtil.GetLinearPointAtThreeDSpace(secl, dis, offset, ref Chtangle).TangentDirection;
-                                    DPoint3d CentPt = AlignmentUtil.GetPointAtThreeDSpace(secl, dis, offset);
+                                    double angle = AlignmentUtil.GetLinearPointAtThreeDSpace(routeCurve, dis, offset, ref Chtangle).TangentDirection;
+                                    DPoint3d CentPt = AlignmentUtil.GetPointAtThreeDSpace(routeCurve, dis, offset);
                                     double nAltitude = 0;
                                     // 9999 marks "no absolute altitude"; the height is then taken
                                     // from the route point at the offset plus the relative
@@ -266,10 +266,10 @@ namespace milavan.BIMDesign.Communication
                                                 {
                                                     offset += dW;
                                                 }
-                                                double dis = StationEquationTools.GetDistanceFromStationString(secl, towerModel.Station);
+                                                double dis = StationEquationTools.GetDistanceFromStationString(routeCurve, towerModel.Station);
                                                 double Chtangle = 0;
-                                                double angle = AlignmentUtil.GetLinearPointAtThreeDSpace(secl, dis, offset, ref Chtangle).TangentDirection;
-                                                DPoint3d CentPt = AlignmentUtil.GetPointAtThreeDSpace(secl, dis, offset);
+                                                double angle = AlignmentUtil.GetLinearPointAtThreeDSpace(routeCurve, dis, offset, ref Chtangle).TangentDirection;
+                                                DPoint3d CentPt = AlignmentUtil.GetPointAtThreeDSpace(routeCurve, dis, offset);
                                                 double nAltitude = 0;
                                                 if (towerModel.Altitude != 9999)
                                                 {
@@ -311,10 +311,10 @@ namespace milavan.BIMDesign.Communication
                                         // the corner 15 from the route.
                                         offset += dW1;
                                     }
-                                    double dis = StationEquationTools.GetDistanceFromStationString(secl, placeModel.Station);
+                                    double dis = StationEquationTools.GetDistanceFromStationString(routeCurve, placeModel.Station);
                                     double Chtangle = 0;
-                                    double angle = AlignmentUtil.GetLinearPointAtThreeDSpace(secl, dis, offset, ref Chtangle).TangentDirection;
-                                    DPoint3d CentPt = AlignmentUtil.GetPointAtThreeDSpace(secl, dis, offset);
+                                    double angle = AlignmentUtil.GetLinearPointAtThreeDSpace(routeCurve, dis, offset, ref Chtangle).TangentDirection;
+                                    DPoint3d CentPt = AlignmentUtil.GetPointAtThreeDSpace(routeCurve, dis, offset);
                                     double nAltitude = 0;
                                     if (placeModel.Altitude != 9999)
                                     {
@@ -390,7 +390,7 @@ namespace milavan.BIMDesign.Communication
             bool bTower=false) //转动中心点为中点
         {
             List<Element> elements = new List<Element>();
-            List<Element> lijiaoweis = new List<Element>();
+            List<Element> wireElements = new List<Element>();
             List<DPoint3d> line = new List<DPoint3d>();
             double height = 3;
             // Corners run (0,0), (0,dW), (dL,dW), (dL,0) and back to the start, so side 1 is x =
@@ -433,7 +433,7 @@ namespace milavan.BIMDesign.Communication
                 double width = 0.24;
                 // This vertical 3 m line is the sweep path that turns every wall and gate outline
                 // into a solid of wall height.
-                Element cYAngElement = KSJApplication.CreateLineElement2(new DPoint3d(0, 0, 0), new DPoint3d(0, 0, height));
+                Element wallSweepPath = KSJApplication.CreateLineElement2(new DPoint3d(0, 0, 0), new DPoint3d(0, 0, height));
                 for (int i = 0; i < line.Count - 1; i++)
                 {
                     DPoint3d CurrentPoint = line[i];
@@ -462,7 +462,7 @@ namespace milavan.BIMDesign.Communication
                             ele = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
                                     new List<DPoint3d> {
                                         p11,p22,p33,p44,p11
-                                    }), cYAngElement);
+                                    }), wallSweepPath);
                             if (ele != null)
                             {
                                 elements.Add(ele);
@@ -494,11 +494,11 @@ namespace milavan.BIMDesign.Communication
                         DPoint3d pok1 = DPoint3d.Add(doorPt, vec2, -1.5);
 
                         List<DPoint3d> doorExitPts = new List<DPoint3d> { CurrentPoint, pok, pok1, NextPoint };
-                        List<Element> cYAngElements = new List<Element>();
+                        List<Element> wallElements = new List<Element>();
                         double totalWallArea = 0;
                         for (int j = 0; j < doorExitPts.Count - 1; j += 2)
                         {
-                            Element doorEle = null;
+                            Element wallEle = null;
                             DPoint3d exitCurrentPt = doorExitPts[j];
                             DPoint3d exitNextPt = doorExitPts[j + 1];
                             if (j == 0)
@@ -509,10 +509,10 @@ namespace milavan.BIMDesign.Communication
                                 DPoint3d pp2 = DPoint3d.Add(exitCurrentPt, vec2, width * 0.5, vecri, -width * 0.5);
                                 DPoint3d pp3 = DPoint3d.Add(exitNextPt, vecri, -width * 0.5);
                                 DPoint3d pp4 = DPoint3d.Add(exitNextPt, vecri, width * 0.5);
-                                doorEle = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
+                                wallEle = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
                                         new List<DPoint3d> {
                                         pp1,pp2,pp3,pp4,pp1
-                                        }), cYAngElement);
+                                        }), wallSweepPath);
                             }
                             else if (j == doorExitPts.Count - 2)
                             {
@@ -520,10 +520,10 @@ namespace milavan.BIMDesign.Communication
                                 DPoint3d pp2 = DPoint3d.Add(exitCurrentPt, vecri, -width * 0.5);
                                 DPoint3d pp3 = DPoint3d.Add(exitNextPt, -vec2, width * 0.5, vecri, -width * 0.5);
                                 DPoint3d pp4 = DPoint3d.Add(exitNextPt, -vec2, width * 0.5, vecri, width * 0.5);
-                                doorEle = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
+                                wallEle = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
                                         new List<DPoint3d> {
                                         pp1,pp2,pp3,pp4,pp1
-                                        }), cYAngElement);
+                                        }), wallSweepPath);
                             }
                             else
                             {
@@ -531,14 +531,14 @@ namespace milavan.BIMDesign.Communication
                                 DPoint3d pp2 = DPoint3d.Add(exitCurrentPt, vecri, -width * 0.5);
                                 DPoint3d pp3 = DPoint3d.Add(exitNextPt, vecri, -width * 0.5);
                                 DPoint3d pp4 = DPoint3d.Add(exitNextPt, vecri, width * 0.5);
-                                doorEle = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
+                                wallEle = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
                                         new List<DPoint3d> {
                                         pp1,pp2,pp3,pp4,pp1
-                                        }), cYAngElement);
+                                        }), wallSweepPath);
                             }
-                            if (doorEle != null)
+                            if (wallEle != null)
                             {
-                                cYAngElements.Add(doorEle);
+                                wallElements.Add(wallEle);
                                 double rotangle = vec2.AngleToXY(DVector3d.UnitX).Radians;
                                 //建立刺丝层
                                 double dllen = exitCurrentPt.Distance(exitNextPt);
@@ -555,25 +555,25 @@ namespace milavan.BIMDesign.Communication
                                         // start toward its end, lifted to the wall height.
                                         DPoint3d wirePt = DPoint3d.Add(exitCurrentPt, vec2, -ddlen, DVector3d.UnitZ, height);
                                         MSUtil.Move(wireEle, wirePt);
-                                        lijiaoweis.Add(wireEle);
+                                        wireElements.Add(wireEle);
                                     }
                                 }
-                                totalWallArea += KSJElement.CalcElementVolume(doorEle);
+                                totalWallArea += KSJElement.CalcElementVolume(wallEle);
                             }
 
                         }
 
                         //合并单元实体
-                        Element CellElement2 = KSJCell.CreateCellElement1("wq", cYAngElements, DPoint3d.Zero);
-                        if (CellElement2 != null)
+                        Element wallCell = KSJCell.CreateCellElement1("wq", wallElements, DPoint3d.Zero);
+                        if (wallCell != null)
                         {
                             //设置图层
                             LevelHandle levelHandle =  LevelUtil.FindLevelByName("变电所围墙");
                             if (levelHandle != null)
                             {
-                                KSJElementUtil.SetLevelToElement(levelHandle, CellElement2);
+                                KSJElementUtil.SetLevelToElement(levelHandle, wallCell);
                             }
-                            elements.Add(CellElement2);
+                            elements.Add(wallCell);
                         }
 
 
@@ -586,32 +586,32 @@ namespace milavan.BIMDesign.Communication
                         DPoint3d pp2 = DPoint3d.Add(CurrentPoint, vec2, width * 0.5, vecri, -width * 0.5);
                         DPoint3d pp3 = DPoint3d.Add(NextPoint, -vec2, width * 0.5, vecri, -width * 0.5);
                         DPoint3d pp4 = DPoint3d.Add(NextPoint, -vec2, width * 0.5, vecri, width * 0.5);
-                        Element newele1 = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
+                        Element wallEle = KSJApplication.SweepProfileAlongPath3(KSJApplication.CreateShapeElement1(
                                 new List<DPoint3d> {
                             pp1,pp2,pp3,pp4,pp1
-                                }), cYAngElement);
-                        if (newele1 != null)
+                                }), wallSweepPath);
+                        if (wallEle != null)
                         {
                             //设置图层
                             LevelHandle levelHandle = LevelUtil.FindLevelByName("变电所围墙");
                             if (levelHandle != null)
                             {
-                                KSJElementUtil.SetLevelToElement(levelHandle, newele1);
+                                KSJElementUtil.SetLevelToElement(levelHandle, wallEle);
                             }
-                            elements.Add(newele1);
+                            elements.Add(wallEle);
                             double rotangle = vec2.AngleToXY(DVector3d.UnitX).Radians;
                             //建立刺丝层
                             double dllen = CurrentPoint.Distance(NextPoint);
                             for (double ddlen = 0.199; ddlen < dllen; ddlen += 0.199)
                             {
-                                Element ele1 = KSJCell.CreateCellFromLib(modelName,
+                                Element wireEle = KSJCell.CreateCellFromLib(modelName,
                                     DPoint3d.Zero, DMatrix3d.Identity, new DPoint3d(1, 1, 1), true, modelPath);
-                                if (ele1 != null)
+                                if (wireEle != null)
                                 {
-                                    MSUtil.Rotate(ele1, 2, DPoint3d.Zero, rotangle);
+                                    MSUtil.Rotate(wireEle, 2, DPoint3d.Zero, rotangle);
                                     DPoint3d wirePt = DPoint3d.Add(CurrentPoint, vec2, -ddlen, DVector3d.UnitZ, height);
-                                    MSUtil.Move(ele1, wirePt);
-                                    lijiaoweis.Add(ele1);
+                                    MSUtil.Move(wireEle, wirePt);
+                                    wireElements.Add(wireEle);
                                 }
 
                             }
@@ -632,29 +632,29 @@ namespace milavan.BIMDesign.Communication
                     DPoint3d p33 = DPoint3d.Add(line[2], -vec1, upwidth);
                     DPoint3d p44 = DPoint3d.Add(line[3], -vec21, upwidth);
 
-                    Element newele = KSJApplication.CreateShapeElement1(
+                    Element slabProfile = KSJApplication.CreateShapeElement1(
                             new List<DPoint3d> {
                             p11,p22,p33,p44,p11
                         });
                     // The slab outline is swept 4 m downward, so the slab lies below the site
                     // ground level.
-                    Element cYAngElement1 = KSJApplication.CreateLineElement2(new DPoint3d(0, 0, 0), new DPoint3d(0, 0, -4));
-                    Element newele2 = KSJApplication.SweepProfileAlongPath3(newele, cYAngElement1);
-                    if (newele2 != null)
+                    Element slabSweepPath = KSJApplication.CreateLineElement2(new DPoint3d(0, 0, 0), new DPoint3d(0, 0, -4));
+                    Element slab = KSJApplication.SweepProfileAlongPath3(slabProfile, slabSweepPath);
+                    if (slab != null)
                     {
                         //设置图层
                         LevelHandle levelHandle = LevelUtil.FindLevelByName("变电所场地");
                         if (levelHandle != null)
                         {
-                            KSJElementUtil.SetLevelToElement(levelHandle, newele2);
+                            KSJElementUtil.SetLevelToElement(levelHandle, slab);
                         }
-                        elements.Add(newele2);
+                        elements.Add(slab);
                     }
                 }
             }
             // All wire pieces are grouped into one cell named "glcs", added even when it has no
             // pieces.
-            elements.Add(KSJCell.CreateCellElement1("glcs", lijiaoweis, DPoint3d.Zero));
+            elements.Add(KSJCell.CreateCellElement1("glcs", wireElements, DPoint3d.Zero));
             if (bTower)
             {
                 //原点设为中心点

@@ -60,7 +60,7 @@ namespace milavan.BIMDesign.Communication
         {
             this.SetPrerequisites(true);
 
-            PersistForState();
+            PlaceCCBStations();
 
             this.Exit();
 
@@ -70,7 +70,7 @@ namespace milavan.BIMDesign.Communication
         /// <summary>
         /// 按照站址管理表布置通信基站
         /// </summary>
-        private void PersistForState()
+        private void PlaceCCBStations()
         {
             try
             {

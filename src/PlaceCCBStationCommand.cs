@@ -495,7 +495,6 @@ namespace milavan.BIMDesign.Communication
 
                         List<DPoint3d> doorExitPts = new List<DPoint3d> { CurrentPoint, pok, pok1, NextPoint };
                         List<Element> wallElements = new List<Element>();
-                        double totalWallArea = 0;
                         for (int j = 0; j < doorExitPts.Count - 1; j += 2)
                         {
                             Element wallEle = null;
@@ -558,7 +557,6 @@ namespace milavan.BIMDesign.Communication
                                         wireElements.Add(wireEle);
                                     }
                                 }
-                                totalWallArea += KSJElement.CalcElementVolume(wallEle);
                             }
 
                         }

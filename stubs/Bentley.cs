@@ -218,7 +218,6 @@ namespace Bentley.DgnPlatformNET.Elements
         public List<Element> Parts = new List<Element>();
         /// <summary>The values of the item type attached to the element, null when none is.</summary>
         public Dictionary<string, string> ItemType;
-        internal double Volume;
 
         public void AddToModel()
         {

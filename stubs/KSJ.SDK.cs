@@ -95,30 +95,12 @@ namespace KSJ.SDK.MstnNet
         {
             DVector3d d = path.Points.Last() - path.Points[0];
             List<DPoint3d> bottom = profile.Points;
-            // The volume is the profile's area vector along the sweep.
-            double x = 0, y = 0, z = 0;
-            for (int k = 0; k < bottom.Count; k++)
-            {
-                DPoint3d a = bottom[k], b = bottom[(k + 1) % bottom.Count];
-                x += a.Y * b.Z - a.Z * b.Y;
-                y += a.Z * b.X - a.X * b.Z;
-                z += a.X * b.Y - a.Y * b.X;
-            }
             return new Element
             {
                 Kind = "solid",
                 Origin = bottom[0],
-                Points = bottom.Concat(bottom.Select(p => DPoint3d.Add(p, d, 1))).ToList(),
-                Volume = Math.Abs(x * d.X + y * d.Y + z * d.Z) / 2
+                Points = bottom.Concat(bottom.Select(p => DPoint3d.Add(p, d, 1))).ToList()
             };
-        }
-    }
-
-    public static class KSJElement
-    {
-        public static double CalcElementVolume(Element element)
-        {
-            return element.Volume;
         }
     }
 
